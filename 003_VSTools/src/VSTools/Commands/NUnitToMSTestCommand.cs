@@ -1,0 +1,34 @@
+using System.Windows.Forms;
+using EnvDTE;
+using EnvDTE80;
+using VS.AddIn;
+
+namespace VSTools.Commands
+{
+    /// <summary>
+    /// NUnit to MSTest conversion; enabled whenever a solution is open, with no Execute override
+    /// here.
+    /// </summary>
+    public class NUnitToMSTestCommand : ApplicationCommand
+    {
+        public override string Name
+        {
+            get { return "NUnitToMSTest"; }
+        }
+
+        public override string DisplayName
+        {
+            get { return "NUnit To MSTest"; }
+        }
+
+        public override string ToolTip
+        {
+            get { return "Converts NUnit to MSTest."; }
+        }
+
+        public override bool Enabled
+        {
+            get { return ((DTE2)_Application).Solution != null && ((DTE2)_Application).Solution.IsOpen; }
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using VS.AddIn;
+
+namespace VSTools.Menus
+{
+    /// <summary>
+    /// Menu that groups the test framework conversion commands.
+    /// </summary>
+    public class UnitTestConversionMenu : ApplicationMenu
+    {
+        public override string Name
+        {
+            get { return "Unit Test Conversion"; }
+        }
+
+        public override string DisplayName
+        {
+            get { return "Unit Test Conversion"; }
+        }
+    }
+}

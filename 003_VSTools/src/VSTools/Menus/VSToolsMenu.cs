@@ -1,0 +1,20 @@
+using VS.AddIn;
+
+namespace VSTools.Menus
+{
+    /// <summary>
+    /// Top-level menu for the add-in's menus and commands.
+    /// </summary>
+    public class VSToolsMenu : ApplicationMenu
+    {
+        public override string Name
+        {
+            get { return "VSTools"; }
+        }
+
+        public override string DisplayName
+        {
+            get { return "VSTools"; }
+        }
+    }
+}

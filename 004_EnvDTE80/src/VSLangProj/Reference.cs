@@ -1,0 +1,24 @@
+/*
+ * Declares a COM view of a single project reference that can report its name and remove itself.
+ */
+using System.Runtime.InteropServices;
+using EnvDTE;
+
+namespace VSLangProj
+{
+	[ComImport, GuidAttribute("35D6FB50-35B6-4C81-B91C-3930B0D95386"), InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FDispatchable)]
+	public interface Reference
+	{
+		#region Method: Remove
+		/// <summary>
+		/// Removes this reference from the References list it belongs to.
+		/// </summary>
+		[DispId(4)]
+		void Remove();
+		#endregion
+		#region Property: Name
+		[DispId(5)]
+		string Name {[return: MarshalAs(UnmanagedType.BStr)] get; }
+		#endregion
+	}
+}
