@@ -9,7 +9,7 @@ using EnvDTE;
 namespace EnvDTE80
 {
 	[ComImport, GuidAttribute("2EE1E9FA-0AFE-4348-A89F-ED9CB45C99CF"), InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch), DefaultMemberAttribute("Name"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FDispatchable)]
-	public interface DTE2 : _DTE
+	public partial interface DTE2 : _DTE
 	{
         
 		#region Property: Solution2

@@ -11,7 +11,7 @@ using EnvDTE;
 namespace EnvDTE80
 {
 	[ComImport, GuidAttribute("FA238614-FBB1-4314-A7F7-49AE8BB6C6BA"), InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch), DefaultMemberAttribute("Item"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FDispatchable)]
-	public interface Solution2 : _Solution, IEnumerable
+	public partial interface Solution2 : _Solution, IEnumerable
 	{
 		#region Property: FileName
 		[DispId(13)]
@@ -25,6 +25,9 @@ namespace EnvDTE80
 		new void Close([In]bool SaveFirst = false);
 		#endregion
 		#region Property: Projects
+		/// <summary>
+		/// Collection that FindProject scans by exact project name.
+		/// </summary>
 		[DispId(41)]
 		new EnvDTE.Projects Projects {[return: MarshalAs(UnmanagedType.Interface)] get; }
 		#endregion

@@ -7,7 +7,7 @@ using EnvDTE;
 namespace VSLangProj
 {
 	[ComImport, GuidAttribute("35D6FB50-35B6-4C81-B91C-3930B0D95386"), InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FDispatchable)]
-	public interface Reference
+	public partial interface Reference
 	{
 		#region Method: Remove
 		/// <summary>
@@ -19,6 +19,20 @@ namespace VSLangProj
 		#region Property: Name
 		[DispId(5)]
 		string Name {[return: MarshalAs(UnmanagedType.BStr)] get; }
+		#endregion
+		#region Property: Path
+		/// <summary>
+		/// The referenced file's full path, which GeneratorBase adds to another project.
+		/// </summary>
+		[DispId(9)]
+		string Path {[return: MarshalAs(UnmanagedType.BStr)] get; }
+		#endregion
+		#region Property: SourceProject
+		/// <summary>
+		/// The project a project reference points at; null for an assembly reference.
+		/// </summary>
+		[DispId(18)]
+		EnvDTE.Project SourceProject {[return: MarshalAs(UnmanagedType.Interface)] get; }
 		#endregion
 	}
 }

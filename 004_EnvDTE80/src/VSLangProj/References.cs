@@ -10,7 +10,7 @@ using EnvDTE;
 namespace VSLangProj
 {
 	[ComImport, GuidAttribute("B8758EE4-0553-4BC9-8432-440449D35C14"), InterfaceTypeAttribute(ComInterfaceType.InterfaceIsIDispatch), DefaultMemberAttribute("Item"), TypeLibType(TypeLibTypeFlags.FDual | TypeLibTypeFlags.FOleAutomation | TypeLibTypeFlags.FDispatchable)]
-	public interface References : IEnumerable
+	public partial interface References : IEnumerable
 	{
 		#region Method: Add
 		/// <summary>
@@ -18,6 +18,13 @@ namespace VSLangProj
 		/// </summary>
 		[DispId(6)]
 		VSLangProj.Reference Add([In, MarshalAs(UnmanagedType.BStr)]string bstrPath);
+		#endregion
+		#region Method: AddProject
+		/// <summary>
+		/// Adds a reference to another project of the solution and returns it.
+		/// </summary>
+		[DispId(7)]
+		VSLangProj.Reference AddProject([In, MarshalAs(UnmanagedType.Interface)]EnvDTE.Project pProject);
 		#endregion
 	}
 }

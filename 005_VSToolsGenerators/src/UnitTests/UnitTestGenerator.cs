@@ -48,7 +48,7 @@ namespace VSTools.Generators.UnitTests
             _UnitTest.AddCommand(GeneratorTypes.Methods.ToString(), typeof(Methods), _Writer, _UnitTestType);
 
             VS.Logging.Logger.LogDebug("Adding Command for Properties");
-            _UnitTest.AddCommand(GeneratorTypes.Properties.ToString(), typeof(Properties), _Writer, _UnitTestType);
+            _UnitTest.AddCommand(GeneratorTypes.Properties.ToString(), typeof(Generators.Properties), _Writer, _UnitTestType);
 
             VS.Logging.Logger.LogDebug("Adding Command for Footer");
             _UnitTest.AddCommand(GeneratorTypes.Footer.ToString(), typeof(Footer), _Writer, _UnitTestType);

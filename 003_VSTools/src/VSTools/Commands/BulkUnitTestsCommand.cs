@@ -11,6 +11,11 @@ namespace VSTools.Commands
 
     public class BulkUnitTestsCommand : ApplicationCommand
     {
+        public BulkUnitTestsCommand(EnvDTE80.DTE2 application)
+            : base(application)
+        {
+        }
+
         public override string Name
         {
             get { return "BulkUnitTests"; }
@@ -73,7 +78,7 @@ namespace VSTools.Commands
                 {
                     documentName = document.Name;
                     // A new generator per document, always MSTest.
-                    var genUnit = new UnitTestGenerator(_Application,  UnitTestTypeEnum.MsTest);
+                    var genUnit = new UnitTestGenerator(_Application,  UnitTestTypeEnum.MSTest);
                     genUnit.Generate(document);
                 }
             }

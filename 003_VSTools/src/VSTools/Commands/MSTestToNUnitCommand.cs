@@ -9,6 +9,11 @@ namespace VSTools.Commands
     /// </summary>
     public class MSTestToNUnitCommand : ApplicationCommand
     {
+        public MSTestToNUnitCommand(EnvDTE80.DTE2 application)
+            : base(application)
+        {
+        }
+
         public override string Name
         {
             get { return "MSTestToNUnit"; }

@@ -11,6 +11,11 @@ namespace VSTools.Commands
     /// </summary>
     public class NUnitToMSTestCommand : ApplicationCommand
     {
+        public NUnitToMSTestCommand(EnvDTE80.DTE2 application)
+            : base(application)
+        {
+        }
+
         public override string Name
         {
             get { return "NUnitToMSTest"; }

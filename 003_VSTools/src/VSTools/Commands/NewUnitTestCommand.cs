@@ -9,6 +9,11 @@ namespace VSTools.Commands
 {
     public class NewUnitTestCommand : ApplicationCommand
     {
+        public NewUnitTestCommand(EnvDTE80.DTE2 application)
+            : base(application)
+        {
+        }
+
         public override string Name
         {
             get { return "NewUnitTest"; }
@@ -52,7 +57,7 @@ namespace VSTools.Commands
                     return;
                 }
 
-                var genUnit = new UnitTestGenerator(_Application,  UnitTestTypeEnum.MsTest);
+                var genUnit = new UnitTestGenerator(_Application,  UnitTestTypeEnum.MSTest);
                 genUnit.Generate(((DTE2)_Application).ActiveDocument);
             }
             catch(Exception ex)

@@ -16,6 +16,11 @@ namespace VSTools.Commands
 {
     public class NewUnitTestProjectCommand : ApplicationCommand
     {
+        public NewUnitTestProjectCommand(EnvDTE80.DTE2 application)
+            : base(application)
+        {
+        }
+
         private const string MS_UNIT_TEST_FRAMEWORK_NAMESPACE = "Microsoft.VisualStudio.TestTools.UnitTesting";
         private const string MS_UNIT_TEST_FRAMEWORK_LIBRARY = "Microsoft.VisualStudio.QualityTools.UnitTestFramework.dll";
 
@@ -88,7 +93,7 @@ namespace VSTools.Commands
                     for (int i = 0; i < 25; i++)
                     {
                         Application.DoEvents();
-                        Thread.Sleep(100);
+                        System.Threading.Thread.Sleep(100);
                         project = FindProject(projectName, solution.Projects);
                         if (project != null)
                             break;

@@ -7,6 +7,11 @@ namespace VSTools.Menus
     /// </summary>
     public class UnitTestConversionMenu : ApplicationMenu
     {
+        public UnitTestConversionMenu(EnvDTE80.DTE2 application)
+            : base(application)
+        {
+        }
+
         public override string Name
         {
             get { return "Unit Test Conversion"; }

@@ -1,32 +1,38 @@
+using EnvDTE;
 using VSTools.Generators.Generator.Interfaces;
-using VSTools.Generators.Generator.Base;
+using VSTools.Generators.UnitTests.Core;
 
 namespace VSTools.Generators.UnitTests.Generators
 {
-    public class Setup : UnitTestGeneratorBase, IGenerator
+    /// <summary>
+    /// Writes the per-test initialisation method with the attribute of the chosen framework.
+    /// </summary>
+    public class Setup : UnitTestGeneratorBase
     {
         public Setup(IWriter writer, UnitTestTypeEnum unitTestType)
             : base(writer, unitTestType)
         {
         }
 
-        public override void Generate(EnvDTE.CodeClass codeClass)
+        public override void Generate(CodeClass codeClass)
         {
-            GenSetup();
+            GenSetUp();
         }
 
-        private void GenSetup()
+        private void GenSetUp()
         {
-            // A new Mockery is made before every test so expectations do not carry over between
-            // tests.
+            AddLine("        /// <summary>");
+            AddLine("        /// Sets up the environment for unit tests");
+            AddLine("        /// </summary>");
+            AddLine("        /// <remarks>Runs before each test</remarks>");
             AddLine("        " + (_UnitTestType == UnitTestTypeEnum.MSTest ? "[TestInitialize]" : "[SetUp]"));
             AddLine("        public void Setup()");
             AddLine("        {");
-            AddLine("            //EasyMock.ClassExtension.AddMockingExtension();");
-            AddLine("            " + Mockerys[0] + " = new Mockery();");
-            AddLine("            //" + Mockerys[0] + ".BeginSetup();");
+            // Marker that is later swapped through IWriter.Replace. It must match
+            // PlaceHolders.SETUP_PLACE_HOLDER exactly.
+            AddLine("//<SETUP_PLACE_HOLDER");
+            AddLine();
             AddLine("        }");
-            
         }
     }
 }

@@ -1,36 +1,39 @@
-using VSTools.Generators.Generator.Base;
-using VSTools.Generators.Generator.Interfaces;
 using EnvDTE;
+using VSTools.Generators.Generator.Interfaces;
+using VSTools.Generators.UnitTests.Core;
 
 namespace VSTools.Generators.UnitTests.Generators
 {
-    public class TearDown : UnitTestGeneratorBase, IGenerator
+    /// <summary>
+    /// Writes the per-test cleanup method that verifies every mockery in Mockerys.
+    /// </summary>
+    public class TearDown : UnitTestGeneratorBase
     {
         public TearDown(IWriter writer, UnitTestTypeEnum unitTestType)
             : base(writer, unitTestType)
         {
-            
         }
 
         public override void Generate(CodeClass codeClass)
         {
-            GenTearDown(codeClass);
+            GenTearDown();
         }
-        
-        private void GenTearDown(CodeClass codeClass)
+
+        private void GenTearDown()
         {
-            // MSTest and NUnit use different attribute names for the per-test cleanup method.
+            AddLine("        /// <summary>");
+            AddLine("        /// Tears down the environment for unit tests");
+            AddLine("        /// </summary>");
+            AddLine("        /// <remarks>Runs after each test</remarks>");
             AddLine("        " + (_UnitTestType == UnitTestTypeEnum.MSTest ? "[TestCleanup]" : "[TearDown]"));
-            AddLine("        public void Teardown()");
+            AddLine("        public void TearDown()");
             AddLine("        {");
-            AddLine("            _TestClass = null;");
-            // VerifyAll checks that every recorded expectation was met before the mockery is
-            // dropped.
-            AddLine("            if (" + Mockerys[0] + " != null)");
-            AddLine("            {");
-            AddLine("                " + Mockerys[0] + ".VerifyAll();");
-            AddLine("                " + Mockerys[0] + " = null;");
-            AddLine("            }");
+            // Runs over whatever Mockerys holds when this generator runs, so it sees mockeries
+            // only if they were registered before it.
+            foreach( string mockery in Mockerys )
+            {
+                AddLine("            " + mockery + ".VerifyAll();");    
+            }
             AddLine("        }");
         }
     }
