@@ -11,6 +11,7 @@ namespace VS.AddIn
         public MenuItem(string name, MenuItemTypeEnum menuItemType, List<MenuItem> children)
         {
             Name = name;
+            Alignment = MenuItemAlignEnum.Bottom;
             MenuItemType = menuItemType;
             Children = children;
         }

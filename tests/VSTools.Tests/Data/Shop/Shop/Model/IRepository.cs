@@ -1,0 +1,7 @@
+namespace Shop.Model
+{
+    public interface IRepository
+    {
+        void Save(Order order);
+    }
+}
