@@ -6,8 +6,8 @@ using VS.AddIn;
 namespace VSTools.Commands
 {
     /// <summary>
-    /// NUnit to MSTest conversion; enabled whenever a solution is open, with no Execute override
-    /// here.
+    /// NUnit to MSTest conversion; enabled whenever a solution is open, and Execute starts the
+    /// converter.
     /// </summary>
     public class NUnitToMSTestCommand : ApplicationCommand
     {
@@ -34,6 +34,11 @@ namespace VSTools.Commands
         public override bool Enabled
         {
             get { return ((DTE2)_Application).Solution != null && ((DTE2)_Application).Solution.IsOpen; }
+        }
+
+        public override void Execute()
+        {
+            new VSTools.Converters.NUnitToMSTest().Convert((DTE2)_Application);
         }
     }
 }
