@@ -59,7 +59,8 @@ namespace VSTools.Tests
 
     /// <summary>
     /// Answers the windows the add-in shows, from another thread, as a user would: each one's text
-    /// is kept, then Answer chooses how it closes.
+    /// is kept, then Answer, run on the window's thread, chooses how it closes (None: Answer
+    /// closed it itself).
     /// </summary>
     public sealed class Windows : IDisposable
     {
@@ -85,7 +86,16 @@ namespace VSTools.Tests
             while (!_Stop)
             {
                 System.Threading.Thread.Sleep(100);
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                List<Form> forms;
+                try
+                {
+                    forms = Application.OpenForms.Cast<Form>().ToList();
+                }
+                catch (InvalidOperationException)
+                {
+                    continue;
+                }
+                foreach (var form in forms)
                 {
                     if (!form.Visible || !form.IsHandleCreated || _Answered.Contains(form) || form.GetType().Name == "StatusForm")
                         continue;
@@ -93,7 +103,12 @@ namespace VSTools.Tests
                     var text = form.GetType().Name == "MessageBoxForm" ? Field<string>(form, "msgbox_text") : form.Text;
                     lock (Texts)
                         Texts.Add(text);
-                    form.BeginInvoke((Action)(() => form.DialogResult = Answer(form)));
+                    form.BeginInvoke((Action)(() =>
+                    {
+                        var answer = Answer(form);
+                        if (answer != DialogResult.None)
+                            form.DialogResult = answer;
+                    }));
                 }
             }
         }
