@@ -85,6 +85,14 @@ namespace VSTools.Tests
             Assert.Empty(UnitTestData.GetConstructorParameterInfo(typeof(Parts).GetNestedType("Closed", BindingFlags.NonPublic)));
         }
 
+        [Fact]
+        public void ExtenderProviderDeclinesEveryObject()
+        {
+            var provider = new ExtenderProvider();
+            Assert.False(provider.CanExtend("{CATID}", "Extender", new object()));
+            Assert.Same(provider, provider.GetExtender("{CATID}", "Extender", new object(), null, 1));
+        }
+
         interface IRepository { }
         class Item { }
         class Closed { Closed() { } }
