@@ -93,6 +93,27 @@ namespace VSTools.Tests
             Assert.Same(provider, provider.GetExtender("{CATID}", "Extender", new object(), null, 1));
         }
 
+        [Fact]
+        public void UnitTestDataLogAppendsToItsFile()
+        {
+            // C:\Log.txt is a relative path here, resolved in a folder that holds a "C:" folder.
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "C:"));
+            var current = Environment.CurrentDirectory;
+            try
+            {
+                Environment.CurrentDirectory = folder;
+                UnitTestData.Log("one");
+                UnitTestData.Log("two");
+                Assert.Equal("one" + Environment.NewLine + "two" + Environment.NewLine, File.ReadAllText(Path.Combine(folder, "C:", "Log.txt")));
+            }
+            finally
+            {
+                Environment.CurrentDirectory = current;
+                Directory.Delete(folder, true);
+            }
+        }
+
         interface IRepository { }
         class Item { }
         class Closed { Closed() { } }
