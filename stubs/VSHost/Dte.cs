@@ -153,7 +153,7 @@ namespace VSHost
 
         public string[] ComNames
         {
-            get { return new[] { "Solution", "Solution2", "_Solution", "IEnumerable" }; }
+            get { return new[] { "Solution", "Solution2", "_Solution" }; }
         }
 
         public string FileName
@@ -169,11 +169,6 @@ namespace VSHost
         public ComCollection Projects
         {
             get { return new ComCollection("Projects", ProjectList); }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return ProjectList.ToList().GetEnumerator();
         }
 
         public void Open(string FileName)
@@ -271,11 +266,6 @@ namespace VSHost
             get { return Paths.Win(_Path); }
         }
 
-        public string FullName
-        {
-            get { return FileName; }
-        }
-
         public string Directory
         {
             get { return System.IO.Path.GetDirectoryName(_Path); }
@@ -341,11 +331,6 @@ namespace VSHost
         public int Count
         {
             get { return _Items.Count; }
-        }
-
-        public Project ContainingProject
-        {
-            get { return _Project; }
         }
 
         public string Directory
@@ -485,11 +470,6 @@ namespace VSHost
         public string Name
         {
             get { return System.IO.Path.GetFileName(Path); }
-        }
-
-        public string FullName
-        {
-            get { return Paths.Win(Path); }
         }
 
         public string Language

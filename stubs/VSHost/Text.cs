@@ -104,8 +104,6 @@ namespace VSHost
                     net.Append(')');
                 else if (c == '<')
                     net.Append(@"\b(?=\w)");
-                else if (c == '>')
-                    net.Append(@"\b(?<=\w)");
                 else
                     net.Append(c);
             }
@@ -142,11 +140,6 @@ namespace VSHost
         public int Offset
         {
             get { return _Marker.Offset; }
-        }
-
-        public int AbsoluteCharOffset
-        {
-            get { return Offset + 1; }
         }
 
         public Point CreateEditPoint()
