@@ -31,7 +31,7 @@ namespace VSHost
 
         public TextBuffer Buffer
         {
-            get { return Item.Document != null ? Item.Document.Buffer : Item.Buffer; }
+            get { return Item.Buffer; }
         }
 
         public string Language
@@ -102,15 +102,20 @@ namespace VSHost
                 children.AddRange(((BaseMethodDeclarationSyntax)node).ParameterList.Parameters.Select(p => new CodeElement(this, p)));
             children.AddRange(node.ChildNodes().Where(n => n is BaseNamespaceDeclarationSyntax || n is ClassDeclarationSyntax || n is BaseMethodDeclarationSyntax && !(n is OperatorDeclarationSyntax) || n is PropertyDeclarationSyntax)
                 .Select(n => new CodeElement(this, n)));
-            return new ComCollection("CodeElements", children);
+            return new ComCollection(children, "CodeElements");
         }
 
         /// <summary>
-        /// The innermost syntax of the given kind at a point of the current text.
+        /// The innermost syntax of the given kind at an offset of the current text.
         /// </summary>
-        public T Find<T>(Marker marker) where T : SyntaxNode
+        public SyntaxNode Find(int offset, Type syntax)
         {
-            return Tree.GetRoot().FindToken(marker.Offset).Parent.AncestorsAndSelf().OfType<T>().FirstOrDefault();
+            return Tree.GetRoot().FindToken(offset).Parent.AncestorsAndSelf().FirstOrDefault(syntax.IsInstanceOfType);
+        }
+
+        public CodeElement ElementAt<T>(int offset) where T : SyntaxNode
+        {
+            return new CodeElement(this, Find(offset, typeof(T)));
         }
 
         public CodeElement AddImport(string Name, object Position, string Alias)
@@ -128,7 +133,7 @@ namespace VSHost
                 at = usings.Count > 0 ? usings[0].SpanStart : 0;
                 Buffer.Replace(at, 0, text + Buffer.NewLine);
             }
-            return new CodeElement(this, Find<UsingDirectiveSyntax>(new Marker { Offset = at }));
+            return ElementAt<UsingDirectiveSyntax>(at);
         }
     }
 
@@ -194,11 +199,7 @@ namespace VSHost
 
         SyntaxNode Node
         {
-            get
-            {
-                var root = _File.Tree.GetRoot();
-                return root.FindToken(_Start.Offset).Parent.AncestorsAndSelf().FirstOrDefault(n => n.GetType() == _Syntax);
-            }
+            get { return _File.Find(_Start.Offset, _Syntax); }
         }
 
         ISymbol Symbol
@@ -271,7 +272,7 @@ namespace VSHost
 
         public ComCollection Children
         {
-            get { return _File == null ? new ComCollection("CodeElements", new List<CodeElement>()) : _File.Elements(Node); }
+            get { return _File == null ? new ComCollection(new List<CodeElement>(), "CodeElements") : _File.Elements(Node); }
         }
 
         public Point StartPoint
@@ -340,7 +341,7 @@ namespace VSHost
             {
                 var type = (ITypeSymbol)Symbol;
                 var bases = type.BaseType == null ? new List<CodeElement>() : new List<CodeElement> { OfType(type.BaseType, _File) };
-                return new ComCollection("CodeElements", bases);
+                return new ComCollection(bases, "CodeElements");
             }
         }
 
@@ -381,7 +382,7 @@ namespace VSHost
 
         public ComCollection Parameters
         {
-            get { return new ComCollection("CodeElements", ((BaseMethodDeclarationSyntax)Node).ParameterList.Parameters.Select(p => new CodeElement(_File, p)).ToList()); }
+            get { return new ComCollection(((BaseMethodDeclarationSyntax)Node).ParameterList.Parameters.Select(p => new CodeElement(_File, p)).ToList(), "CodeElements"); }
         }
 
         public CodeTypeRef Type
@@ -425,7 +426,7 @@ namespace VSHost
             get
             {
                 var list = ((AttributeSyntax)Node).ArgumentList;
-                return new ComCollection("CodeElements", list == null ? new List<CodeElement>() : list.Arguments.Select(a => new CodeElement(_File, a)).ToList());
+                return new ComCollection(list == null ? new List<CodeElement>() : list.Arguments.Select(a => new CodeElement(_File, a)).ToList(), "CodeElements");
             }
         }
 
@@ -444,7 +445,7 @@ namespace VSHost
             var lineStart = Buffer.Text.LastIndexOf('\n', Math.Max(0, token.SpanStart - 1)) + 1;
             var indent = Buffer.Text.Substring(lineStart, token.SpanStart - lineStart);
             Buffer.Replace(token.SpanStart, 0, "[" + Name + (string.IsNullOrEmpty(Value) ? "" : "(" + Value + ")") + "]" + Buffer.NewLine + indent);
-            return new CodeElement(_File, _File.Find<AttributeSyntax>(new Marker { Offset = token.SpanStart + 1 }));
+            return _File.ElementAt<AttributeSyntax>(token.SpanStart + 1);
         }
 
         public CodeElement AddArgument(string Value, object Name, object Position)
@@ -464,7 +465,7 @@ namespace VSHost
                 at = close + comma.Length;
                 Buffer.Replace(close, 0, comma + text);
             }
-            return new CodeElement(_File, _File.Find<AttributeArgumentSyntax>(new Marker { Offset = at }));
+            return _File.ElementAt<AttributeArgumentSyntax>(at);
         }
     }
 

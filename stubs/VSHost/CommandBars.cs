@@ -167,23 +167,19 @@ namespace VSHost
         }
     }
 
-    public class Commands
+    public class Commands : ComCollection
     {
-        public readonly List<Command> List = new List<Command>();
+        public readonly List<Command> List;
 
-        public string[] ComNames
+        public Commands()
+            : this(new List<Command>())
         {
-            get { return new[] { "Commands", "Commands2", "IEnumerable" }; }
         }
 
-        public int Count
+        Commands(List<Command> list)
+            : base(list, "Commands", "Commands2")
         {
-            get { return List.Count; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return List.ToList().GetEnumerator();
+            List = list;
         }
 
         /// <summary>

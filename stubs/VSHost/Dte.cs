@@ -36,9 +36,9 @@ namespace VSHost
     {
         readonly IList _Items;
 
-        public ComCollection(string name, IList items)
+        public ComCollection(IList items, params string[] names)
         {
-            ComNames = new[] { name, "IEnumerable" };
+            ComNames = names.Concat(new[] { "IEnumerable" }).ToArray();
             _Items = items;
         }
 
@@ -52,7 +52,7 @@ namespace VSHost
         public object Item(object index)
         {
             if (index is string)
-                return _Items.Cast<object>().FirstOrDefault(i => (string)i.GetType().GetProperty("Name").GetValue(i) == (string)index);
+                return _Items.Cast<object>().FirstOrDefault(i => ((string)i.GetType().GetProperty("Name").GetValue(i)).Equals((string)index, StringComparison.OrdinalIgnoreCase));
             return _Items[Convert.ToInt32(index) - 1];
         }
 
@@ -88,7 +88,7 @@ namespace VSHost
 
         public ComCollection Documents
         {
-            get { return new ComCollection("Documents", DocumentList); }
+            get { return new ComCollection(DocumentList, "Documents"); }
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace VSHost
 
         public ComCollection Projects
         {
-            get { return new ComCollection("Projects", ProjectList); }
+            get { return new ComCollection(ProjectList, "Projects"); }
         }
 
         public void Open(string FileName)
@@ -246,7 +246,7 @@ namespace VSHost
                 for (int i = 0; i < parts.Length; i++)
                 {
                     var last = i == parts.Length - 1 && element.LocalName == "Compile";
-                    items = (items.Item(parts[i]) ?? items.Add(new ProjectItem(this, items, parts[i], !last))).ProjectItems;
+                    items = ((ProjectItem)items.Item(parts[i]) ?? items.Add(new ProjectItem(this, items, parts[i], !last))).ProjectItems;
                 }
             }
         }
@@ -311,41 +311,28 @@ namespace VSHost
         }
     }
 
-    public class ProjectItems
+    public class ProjectItems : ComCollection
     {
-        readonly List<ProjectItem> _Items = new List<ProjectItem>();
+        readonly List<ProjectItem> _Items;
         readonly Project _Project;
         readonly ProjectItem _Parent;
 
         public ProjectItems(Project project, ProjectItem parent)
+            : this(new List<ProjectItem>(), project, parent)
         {
+        }
+
+        ProjectItems(List<ProjectItem> items, Project project, ProjectItem parent)
+            : base(items, "ProjectItems")
+        {
+            _Items = items;
             _Project = project;
             _Parent = parent;
-        }
-
-        public string[] ComNames
-        {
-            get { return new[] { "ProjectItems", "IEnumerable" }; }
-        }
-
-        public int Count
-        {
-            get { return _Items.Count; }
         }
 
         public string Directory
         {
             get { return _Parent == null ? _Project.Directory : _Parent.Path; }
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _Items.ToList().GetEnumerator();
-        }
-
-        public ProjectItem Item(object index)
-        {
-            return index is string ? _Items.FirstOrDefault(i => i.Name.Equals((string)index, StringComparison.OrdinalIgnoreCase)) : _Items[Convert.ToInt32(index) - 1];
         }
 
         public ProjectItem Add(ProjectItem item)

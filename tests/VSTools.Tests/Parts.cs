@@ -20,11 +20,6 @@ namespace VSTools.Tests
     /// </summary>
     public class Parts
     {
-        static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         static string LogToFile(string level, Action log)
         {
             var file = Path.GetTempFileName();
@@ -132,14 +127,14 @@ namespace VSTools.Tests
             var items = new Dictionary<string, bool> { { "A", true }, { "B", false }, { "C", true } };
             using (var form = ShowFilter(items))
             {
-                var list = Field<CheckedListBox>(form, "ItemsCheckedListBox");
-                Assert.False(Field<CheckBox>(form, "AllCheckBox").Checked);
+                var list = Windows.Field<CheckedListBox>(form, "ItemsCheckedListBox");
+                Assert.False(Windows.Field<CheckBox>(form, "AllCheckBox").Checked);
                 list.SetItemChecked(0, false);
                 list.SetItemChecked(1, true);
-                Field<Button>(form, "CancelButton").PerformClick();
+                Windows.Field<Button>(form, "CancelButton").PerformClick();
                 Assert.Equal(DialogResult.Cancel, form.DialogResult);
                 Assert.True(items["A"] && !items["B"]);
-                Field<Button>(form, "OKButton").PerformClick();
+                Windows.Field<Button>(form, "OKButton").PerformClick();
                 Assert.Equal(DialogResult.OK, form.DialogResult);
                 Assert.True(!items["A"] && items["B"] && items["C"]);
             }
@@ -150,8 +145,8 @@ namespace VSTools.Tests
         {
             using (var form = ShowFilter(new Dictionary<string, bool> { { "A", true }, { "B", true }, { "C", true } }))
             {
-                var list = Field<CheckedListBox>(form, "ItemsCheckedListBox");
-                var all = Field<CheckBox>(form, "AllCheckBox");
+                var list = Windows.Field<CheckedListBox>(form, "ItemsCheckedListBox");
+                var all = Windows.Field<CheckBox>(form, "AllCheckBox");
                 Assert.True(all.Checked);
                 list.SetItemChecked(1, false);
                 Assert.False(all.Checked);
@@ -173,7 +168,7 @@ namespace VSTools.Tests
                 form.Show();
                 form.ResetOverallStatus(2);
                 form.StepOverall();
-                Field<Button>(form, "CancelButton").PerformClick();
+                Windows.Field<Button>(form, "CancelButton").PerformClick();
                 Assert.Equal(1, cancelled);
             }
         }
