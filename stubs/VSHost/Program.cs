@@ -25,8 +25,12 @@ namespace VSHost
                 Dte.OpenFile(file);
             AddIn = new AddIn(addIn);
             Connect = Activator.CreateInstance(FindType(addIn));
-            // Handed out as the add-in's own view of the DTE, as the declared type of the call.
-            var application = ComProxy.Wrap(Dte, Connect.GetType().Assembly.GetType("EnvDTE80.DTE2") ?? typeof(EnvDTE80.DTE2));
+            // Handed out as the add-in's own view of the DTE, as the declared type of the call: the
+            // first assembly along the add-in class's base types that declares one.
+            Type dte2 = null;
+            for (var type = Connect.GetType(); dte2 == null && type != null; type = type.BaseType)
+                dte2 = type.Assembly.GetType("EnvDTE80.DTE2");
+            var application = ComProxy.Wrap(Dte, dte2 ?? typeof(EnvDTE80.DTE2));
             ((IDTExtensibility2)Connect).OnConnection(application, afterStartup ? ext_ConnectMode.ext_cm_AfterStartup : ext_ConnectMode.ext_cm_Startup, ComProxy.Wrap(AddIn), ref _Custom);
             ((IDTExtensibility2)Connect).OnStartupComplete(ref _Custom);
         }
