@@ -141,7 +141,7 @@ namespace VSHost
 
     public class Solution
     {
-        static readonly Regex _ProjectLine = new Regex("^Project\\(\"[^\"]*\"\\)\\s*=\\s*\"([^\"]*)\",\\s*\"([^\"]*\\.csproj)\"");
+        static readonly Regex _ProjectLine = new Regex("^Project\\(\"([^\"]*)\"\\)\\s*=\\s*\"([^\"]*)\",\\s*\"([^\"]*\\.(cs|vb)proj)\"");
         readonly Dte _Dte;
         string _Path;
         public readonly List<Project> ProjectList = new List<Project>();
@@ -179,7 +179,7 @@ namespace VSHost
             {
                 var match = _ProjectLine.Match(line);
                 if (match.Success)
-                    ProjectList.Add(new Project(_Dte, match.Groups[1].Value, Paths.Unix(Path.Combine(Path.GetDirectoryName(_Path), match.Groups[2].Value.Replace('\\', '/')))));
+                    ProjectList.Add(new Project(_Dte, match.Groups[2].Value, Paths.Unix(Path.Combine(Path.GetDirectoryName(_Path), match.Groups[3].Value.Replace('\\', '/'))), match.Groups[1].Value));
             }
         }
 
@@ -214,12 +214,12 @@ namespace VSHost
                         projectFile = target;
                 }
             }
-            var project = new Project(_Dte, ProjectName, projectFile);
+            var project = new Project(_Dte, ProjectName, projectFile, Project.CSharp);
             ProjectList.Add(project);
             var lines = File.ReadAllLines(_Path).ToList();
             var global = lines.FindIndex(l => l.StartsWith("Global"));
             lines.InsertRange(global < 0 ? lines.Count : global, new[] {
-                "Project(\"{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}\") = \"" + ProjectName + "\", \"" + Paths.Relative(Path.GetDirectoryName(_Path), projectFile) + "\", \"{" + Guid.NewGuid().ToString().ToUpper() + "}\"",
+                "Project(\"" + Project.CSharp + "\") = \"" + ProjectName + "\", \"" + Paths.Relative(Path.GetDirectoryName(_Path), projectFile) + "\", \"{" + Guid.NewGuid().ToString().ToUpper() + "}\"",
                 "EndProject" });
             File.WriteAllLines(_Path, lines);
             return project;
@@ -229,13 +229,21 @@ namespace VSHost
     public class Project
     {
         public const string MSBuild = "http://schemas.microsoft.com/developer/msbuild/2003";
+        public const string CSharp = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
         readonly string _Path;
 
-        public Project(Dte dte, string name, string path)
+        /// <summary>
+        /// Kind is the project type GUID the .sln names. A project whose file is missing stays
+        /// unloaded, as Visual Studio leaves it: no Object and no ProjectItems.
+        /// </summary>
+        public Project(Dte dte, string name, string path, string kind)
         {
             Dte = dte;
             Name = name;
             _Path = path;
+            Kind = kind;
+            if (!File.Exists(path))
+                return;
             ProjectItems = new ProjectItems(this, null);
             Object = new VSProject(this);
             var xml = Load();
@@ -258,6 +266,7 @@ namespace VSHost
 
         public Dte Dte { get; private set; }
         public string Name { get; private set; }
+        public string Kind { get; private set; }
         public ProjectItems ProjectItems { get; private set; }
         public VSProject Object { get; private set; }
 
@@ -307,7 +316,7 @@ namespace VSHost
 
         public IEnumerable<ProjectItem> AllItems()
         {
-            return ProjectItems.All();
+            return ProjectItems == null ? Enumerable.Empty<ProjectItem>() : ProjectItems.All();
         }
     }
 

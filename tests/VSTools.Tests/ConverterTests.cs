@@ -78,6 +78,13 @@ namespace VSTools.Tests
                     return TickOk(form);
                 }).Dispose();
                 Assert.Equal(before, solution.Read("Billing/BillingTests.cs") + solution.Read("Billing/Billing.csproj"));
+
+                // Cancelled while a project's files are converted, the project keeps nunit.framework.
+                var converter = new VSTools.Converters.NUnitToMSTest();
+                typeof(VSTools.Converters.NUnitToMSTest).GetField("_Abort", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(converter, true);
+                var billing = solution.Host.Dte.Solution.ProjectList.Single(p => p.Name == "Billing").Object;
+                typeof(VSTools.Converters.NUnitToMSTest).GetMethod("ConvertProject", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(converter, new[] { ComProxy.Wrap(billing) });
+                Assert.Contains("nunit.framework", solution.Read("Billing/Billing.csproj"));
             }
         }
 
@@ -101,6 +108,16 @@ namespace VSTools.Tests
                 var marked = solution.Read("Billing/Billing.csproj");
                 Assert.False(MarkAsTestProject(solution, "Billing"));
                 Assert.Equal(marked, solution.Read("Billing/Billing.csproj"));
+
+                // A VB project is marked with its own language, and is then seen as marked.
+                Assert.True(MarkAsTestProject(solution, "Ledger"));
+                Assert.Contains("<ProjectTypeGuids>{3AC096D0-A1C2-E12C-1390-A8335801FDAB};{F184B08F-C81C-45F6-A57F-5ABD9991F28F}</ProjectTypeGuids>", solution.Read("Ledger/Ledger.vbproj"));
+                Assert.False(MarkAsTestProject(solution, "Ledger"));
+
+                // Other flavours already listed are kept.
+                File.WriteAllText(solution.File("Catalog/Catalog.csproj"), solution.Read("Catalog/Catalog.csproj").Replace("</Configuration>", "</Configuration><ProjectTypeGuids>{349C5851-65DF-11DA-9384-00065B846F21};{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}</ProjectTypeGuids>"));
+                Assert.True(MarkAsTestProject(solution, "Catalog"));
+                Assert.Contains("<ProjectTypeGuids>{3AC096D0-A1C2-E12C-1390-A8335801FDAB};{349C5851-65DF-11DA-9384-00065B846F21};{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}</ProjectTypeGuids>", solution.Read("Catalog/Catalog.csproj"));
 
                 File.WriteAllText(solution.File("Catalog/Catalog.csproj"), solution.Read("Catalog/Catalog.csproj").Replace("Configuration", "Flavour"));
                 var unconfigured = solution.Read("Catalog/Catalog.csproj");

@@ -291,12 +291,12 @@ namespace VSTools.Converters
     private void ConvertProject(VSProject project)
     {
       // Whether nunit.framework is still needed is only known once every file has been converted,
-      // so its reference is removed last.
+      // so its reference is removed last, and never after a cancel.
       AddMSTestFramework(project);
 
       var requiresNUnit = false;
       ConvertProjectItems(project.Project.ProjectItems, ref requiresNUnit);
-      if (!requiresNUnit) { RemoveReference(project, "nunit.framework"); }
+      if (!requiresNUnit && !_Abort) { RemoveReference(project, "nunit.framework"); }
     }
 
     /// <summary>
@@ -417,6 +417,8 @@ namespace VSTools.Converters
           else
           {
             Logger.LogDebug("No need to convert as language is not C# ({0}).", item.Name);
+            // The file is left as it is, so it may still use NUnit.
+            anyItemsContainsCallsRequiringNUnit = true;
           }
         }
         finally
@@ -598,7 +600,7 @@ namespace VSTools.Converters
       _TimeSpanLogger.Start();
       try
       {
-        Reference reference = FindReference(project, MS_UNIT_TEST_FRAMEWORK_NAMESPACE);
+        Reference reference = FindReference(project, Path.GetFileNameWithoutExtension(MS_UNIT_TEST_FRAMEWORK_LIBRARY));
         if (reference == null)
         {
           // The MSTest assembly is looked for under PublicAssemblies beside the host executable.

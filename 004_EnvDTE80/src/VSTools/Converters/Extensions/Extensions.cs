@@ -52,6 +52,11 @@ namespace VSTools.Converters.Extensions
     private static IEnumerable<VSProject> GetSubProjects(Project project)
     {
       List<VSProject> projectList = new List<VSProject>();
+      // An unloaded project has no items to search.
+      if (project.ProjectItems == null)
+      {
+        return projectList;
+      }
       foreach (ProjectItem item in project.ProjectItems)
       {
         if (item.SubProject != null)
@@ -134,7 +139,7 @@ namespace VSTools.Converters.Extensions
       XmlNode projectTypeGuids = GetChildNodeByName(propertyGroupNode, "ProjectTypeGuids");
       // Already marked as a test project, so the file is left untouched and no reload is
       // triggered.
-      if (projectTypeGuids != null && projectTypeGuids.InnerText == @"{3AC096D0-A1C2-E12C-1390-A8335801FDAB};{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}")
+      if (projectTypeGuids != null && projectTypeGuids.InnerText.Contains(@"{3AC096D0-A1C2-E12C-1390-A8335801FDAB}"))
       {
         return false;
       }
@@ -142,10 +147,12 @@ namespace VSTools.Converters.Extensions
       if (projectTypeGuids == null)
       {
         // Created in the namespace of its sibling so the new element matches the MSBuild namespace
-        // instead of getting an empty xmlns.
+        // instead of getting an empty xmlns; it starts with the project's language GUID.
         projectTypeGuids = propertyGroupNode.InsertAfter(xmlDocument.CreateNode(XmlNodeType.Element, "ProjectTypeGuids", configurationNode.NamespaceURI), configurationNode);
+        projectTypeGuids.InnerText = project.Project.Kind;
       }
-      projectTypeGuids.InnerText = @"{3AC096D0-A1C2-E12C-1390-A8335801FDAB};{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
+      // The test project GUID goes first, ahead of the GUIDs already listed.
+      projectTypeGuids.InnerText = @"{3AC096D0-A1C2-E12C-1390-A8335801FDAB};" + projectTypeGuids.InnerText;
       xmlDocument.Save(projectFileName);
 
       return true;
