@@ -122,9 +122,9 @@ namespace VS.AddIn
         private IApplicationMenu BuildMenu(IAddIn addIn, Dictionary<string, Type> filteredTypes, MenuItem menu,
                                            CommandBar parent)
         {
-            // An XML name with no matching class is skipped silently, together with all its
-            // children.
-            if (!filteredTypes.ContainsKey(menu.Name))
+            // A missing menu, or an XML name with no matching class, is skipped silently, together
+            // with all its children.
+            if (menu == null || !filteredTypes.ContainsKey(menu.Name))
             {
                 return null;
             }
@@ -136,7 +136,7 @@ namespace VS.AddIn
                 // Menu and command classes must have a public constructor taking DTE2.
                 var command = (IApplicationCommand)Activator.CreateInstance(commandType, _Application);
                 // Count + 1 appends the button after the parent's existing controls.
-                AddCommand(addIn, command, parent, parent.Controls.Count + 1);
+                AddCommand(addIn, command, parent, parent != null ? parent.Controls.Count + 1 : 1);
                 AppCommands.Add(command);
             }
             else

@@ -50,6 +50,12 @@ namespace VSTools.Tests
         public vsCommandStatus QueryStatus() { return vsCommandStatus.vsCommandStatusSupported; }
     }
 
+    public class BrokenMenu : RuleMenu, IApplicationMenu
+    {
+        public BrokenMenu(object application) : base(application) { }
+        public new string DisplayName { get { throw new InvalidOperationException("no popup"); } }
+    }
+
     public class FailingCommand : RuleMenu, IApplicationCommand
     {
         public FailingCommand(object application) : base(application) { }
@@ -165,6 +171,11 @@ namespace VSTools.Tests
                 Assert.Contains(memory.GetEvents(), e => e.RenderedMessage.StartsWith("AddCommand"));
                 ((IDTExtensibility2)again).OnDisconnection(ext_DisconnectMode.ext_dm_UserClosed, ref custom);
                 Assert.Single(host.Dte.Commands.List, c => c.Name == "Top.Fail");
+
+                // A popup that cannot be made leaves its commands registered without a button.
+                File.WriteAllText(RuleAddIn.Xml, "<Menu Name='BrokenMenu'><Command Name='FailingCommand' /></Menu>");
+                ((IDTExtensibility2)new RuleAddIn()).OnConnection(ComProxy.Wrap(host.Dte), ext_ConnectMode.ext_cm_AfterStartup, ComProxy.Wrap(new VSHost.AddIn("Broken")), ref custom);
+                Assert.Single(host.Dte.Commands.List, c => c.Name == "Broken.Fail");
 
                 File.WriteAllText(RuleAddIn.Xml, "<Menu Name='RuleMenu' Align='Middle' />");
                 Assert.Throws<ArgumentOutOfRangeException>(() => ((IDTExtensibility2)new RuleAddIn()).OnConnection(ComProxy.Wrap(host.Dte), ext_ConnectMode.ext_cm_AfterStartup, ComProxy.Wrap(new VSHost.AddIn("Bad")), ref custom));
