@@ -58,6 +58,7 @@ namespace VSTools.Tests
                 Assert.Contains("            int? Count = null;\n", test);
                 Assert.Contains("            List<Order> Orders = new List<Order>();\n", test);
                 Assert.DoesNotContain("_TestClass.Orders = Orders;", test);
+                Assert.Contains("            Dictionary<string, Order> Lines = new Dictionary<string, Order>();\n", test);
                 Assert.Contains("            bool ReturnVal = _TestClass.IsPaid();\n            Assert.IsTrue(ReturnVal);", test);
                 Assert.Contains("            Assert.AreEqual(\"\", ReturnVal);", test);
                 Assert.Contains("<Compile Include=\"Model\\Sales\\InvoiceTests.cs\" />", solution.Read("Shop.Tests/Shop.Tests.csproj"));

@@ -73,6 +73,15 @@ namespace VSTools.Generators.UnitTests
                 System.Windows.Forms.MessageBox.Show(message);
                 return;
             }
+
+            // A file without a code model, such as a text or resource file, has no class to test.
+            if (activeProjectItem.FileCodeModel == null)
+            {
+                var message = "The activedocument is not a code file.  A unit test can only be generated for a class in a code file.";
+                Log(message);
+                System.Windows.Forms.MessageBox.Show(message);
+                return;
+            }
             
             // Only the first class found directly inside a namespace is used; if there is none,
             // nothing is generated and no message is shown.

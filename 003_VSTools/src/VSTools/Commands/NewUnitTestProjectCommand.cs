@@ -74,6 +74,12 @@ namespace VSTools.Commands
                 // Keeps the trailing backslash, so "C:\s\A.sln" gives "C:\s\" and the destination
                 // becomes "C:\s\Core.Tests".
                 int last = solutionPath.LastIndexOf('\\');
+                // A solution not yet saved has no file name, so there is no folder to create in.
+                if (last < 0)
+                {
+                    MessageBox.Show("The solution has not been saved.  Please save the solution and try again.");
+                    return;
+                }
                 var path = ((Solution)((DTE2)_Application).Solution).FileName.Substring(0, last +1);
 
                 last = Assembly.GetExecutingAssembly().Location.LastIndexOf('\\');
@@ -123,13 +129,13 @@ namespace VSTools.Commands
         }
 
         /// <summary>
-        /// Skips adding when a reference whose name starts with the MSTest namespace already
+        /// Skips adding when a reference whose name starts with the MSTest assembly name already
         /// exists.
         /// </summary>
         static void AddMSTestFramework(VSProject2 project)
         {
             // Check to see if the MSTestFramework is already referenced
-            Reference reference = FindReference(project, MS_UNIT_TEST_FRAMEWORK_NAMESPACE);
+            Reference reference = FindReference(project, Path.GetFileNameWithoutExtension(MS_UNIT_TEST_FRAMEWORK_LIBRARY));
             if (reference != null) 
                 return;
 

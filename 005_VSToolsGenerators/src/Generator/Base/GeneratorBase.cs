@@ -158,13 +158,10 @@ namespace VSTools.Generators.Generator.Base
       _Uses.Add( (CodeElement)element );
     }
 
-    /// <summary>
-    /// This overload routes through AddPrivates, so each property lands in both Privates and Uses.
-    /// </summary>
     protected virtual void AddUses( IList<CodeProperty> Properties )
     {
       foreach (CodeProperty property in Properties)
-        AddPrivates( property );
+        AddUses( property );
     }
 
 
@@ -230,7 +227,7 @@ namespace VSTools.Generators.Generator.Base
         // Only the first '<' and first '>' are used, so for nested generics the inner text is cut
         // at the first closing bracket.
         if (tgen > -1)
-          genTypeName = "Of" + GetTypeName( _TypeName.Substring( gen + 1, tgen - gen - 1 ) );
+          genTypeName = "Of" + string.Join( "", Array.ConvertAll( _TypeName.Substring( gen + 1, tgen - gen - 1 ).Split( ',' ), arg => GetTypeName( arg.Trim() ) ) );
 
         _TypeName = _TypeName.Substring( 0, gen ) + genTypeName;
       }
@@ -310,8 +307,10 @@ namespace VSTools.Generators.Generator.Base
       {
         int tgen = _TypeName.IndexOf( '>' );
         string genTypeName = "";
+        // Each generic argument is shortened on its own, e.g. "Dictionary<string, Foo.Bar>"
+        // gives "Dictionary<string, Bar>".
         if (tgen > -1)
-          genTypeName = "<" + GetTypeName( _TypeName.Substring( gen + 1, tgen - gen - 1 ) ) + ">";
+          genTypeName = "<" + string.Join( ", ", Array.ConvertAll( _TypeName.Substring( gen + 1, tgen - gen - 1 ).Split( ',' ), arg => GetTypeName( arg.Trim() ) ) ) + ">";
 
         _TypeName = _TypeName.Substring( 0, gen ) + genTypeName;
       }
@@ -622,11 +621,11 @@ namespace VSTools.Generators.Generator.Base
       {
         case vsCMElement.vsCMElementParameter:
           // Generic arguments are cut first, then the type name, e.g. "A.B.List<C.D>" gives "A.B".
-          return StripLastString( StripLastString( ( (CodeParameter)element ).Type.AsFullName, '<' ), '.' );
+          return StripLastString( ( (CodeParameter)element ).Type.AsFullName.Split( '<' )[0], '.' );
         case vsCMElement.vsCMElementProperty:
-          return StripLastString( StripLastString( ( (CodeProperty)element ).Type.AsFullName, '<' ), '.' );
+          return StripLastString( ( (CodeProperty)element ).Type.AsFullName.Split( '<' )[0], '.' );
         default:
-          return StripLastString( StripLastString( element.FullName, '<' ), '.' );
+          return StripLastString( element.FullName.Split( '<' )[0], '.' );
       }
     }
 

@@ -68,6 +68,13 @@ namespace VSTools.Generators.UnitTests.UnitTest
             }
             Log("Found Project");
 
+            // A solution not yet saved has no folder for the test file.
+            if (_BasePath == "")
+            {
+                MessageBox.Show("The solution has not been saved.  Please save the solution and try again.");
+                return false;
+            }
+
             // The namespace minus the project name becomes a relative folder, e.g. namespace
             // Shop.Orders.Core in project Shop gives Orders\Core\; a namespace equal to the
             // project name gives an empty path.
@@ -96,7 +103,8 @@ namespace VSTools.Generators.UnitTests.UnitTest
 
         /// <summary>
         /// Matching uses upper-cased copies while cutting from the original, so the case of the
-        /// rest of the text is kept; every occurrence is removed, not just the first.
+        /// rest of the text is kept; only a leading occurrence is replaced, so a later segment
+        /// that holds the text inside a longer word is kept.
         /// </summary>
         private static string NonCaseSensitiveReplace(string original, string replacethis, string withthis)
         {
@@ -110,7 +118,7 @@ namespace VSTools.Generators.UnitTests.UnitTest
             string orgupper = original.ToUpper();
             string replacethisupper = replacethis.ToUpper();
             int pos = orgupper.IndexOf(replacethisupper);
-            while (pos != -1)
+            if (pos == 0)
             {
                 // Both strings are cut at the same position so indexes stay aligned; an inserted
                 // replacement is added to newstr only, so alignment holds only when withthis is

@@ -16,6 +16,8 @@ namespace Shop.Model.Sales
 
         public IList<Order> Orders { get; private set; }
 
+        public Dictionary<string, Order> Lines { get; set; }
+
         public bool IsPaid()
         {
             return false;
