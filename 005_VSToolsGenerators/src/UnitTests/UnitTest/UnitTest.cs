@@ -120,15 +120,10 @@ namespace VSTools.Generators.UnitTests.UnitTest
             int pos = orgupper.IndexOf(replacethisupper);
             if (pos == 0)
             {
-                // Both strings are cut at the same position so indexes stay aligned; an inserted
-                // replacement is added to newstr only, so alignment holds only when withthis is
-                // empty, as in every call here.
                 newstr = newstr.Remove(pos, replacethis.Length);
-                orgupper = orgupper.Remove(pos, replacethis.Length);
 
                 if (withthis != null && withthis != "")
                     newstr = newstr.Insert(pos, withthis);
-                pos = orgupper.IndexOf(replacethisupper);
             }
             return newstr;
         }
