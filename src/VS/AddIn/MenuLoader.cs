@@ -63,7 +63,7 @@ namespace VS.AddIn
             }
             else
             {
-                _AddIns = new List<IAddIn>(new List<IAddIn>() { _AddIn });
+                _AddIns = new List<IAddIn> { _AddIn };
             }
 
             foreach (var addIn in _AddIns)

@@ -44,9 +44,9 @@ namespace VSTools.Commands
         {
             get
             {
-                return ((DTE2)_Application).Solution != null &&
-                    ((DTE2)_Application).ActiveDocument != null &&
-                       ContainsCSharpDoc(((DTE2)_Application).Documents);
+                return _Application.Solution != null &&
+                    _Application.ActiveDocument != null &&
+                       ContainsCSharpDoc(_Application.Documents);
             }
         }
 
@@ -61,7 +61,7 @@ namespace VSTools.Commands
             var documentName = "Unknown";
             try
             {
-                var documents = CSharpDocuments(((DTE2)_Application).Documents);
+                var documents = CSharpDocuments(_Application.Documents);
                 if (documents.Count == 0)
                 {
                     MessageBox.Show("This bulk unit test creator generates a unit test for every CSharp document you have open.  No open CSharp documents were found.  Please open a CSharp document and try again.");
@@ -70,7 +70,7 @@ namespace VSTools.Commands
 
                 // Confirmation is asked only when the active document is not C#; with a C# active
                 // document all open C# documents run without asking.
-                if (((DTE2)_Application).ActiveDocument.Language != "CSharp" &&
+                if (_Application.ActiveDocument.Language != "CSharp" &&
                     DialogResult.Yes != MessageBox.Show("This bulk unit test creator generates a unit test for every CSharp document you have open.  If you have alot of documents open this process could take a long time.  Are you sure you want to proceed?", "Are you sure?", MessageBoxButtons.YesNo))
                     return;
 

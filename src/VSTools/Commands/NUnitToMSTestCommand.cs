@@ -33,12 +33,12 @@ namespace VSTools.Commands
 
         public override bool Enabled
         {
-            get { return ((DTE2)_Application).Solution != null && ((DTE2)_Application).Solution.IsOpen; }
+            get { return _Application.Solution != null && _Application.Solution.IsOpen; }
         }
 
         public override void Execute()
         {
-            new VSTools.Converters.NUnitToMSTest().Convert((DTE2)_Application);
+            new VSTools.Converters.NUnitToMSTest().Convert(_Application);
         }
     }
 }

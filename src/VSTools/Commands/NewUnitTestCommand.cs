@@ -34,7 +34,7 @@ namespace VSTools.Commands
         /// </summary>
         public override bool Enabled
         {
-            get { return ((DTE2)_Application).Solution != null && ((DTE2)_Application).ActiveDocument != null && ((DTE2)_Application).ActiveDocument.Language == "CSharp"; }
+            get { return _Application.Solution != null && _Application.ActiveDocument != null && _Application.ActiveDocument.Language == "CSharp"; }
         }
 
         /// <summary>
@@ -45,20 +45,20 @@ namespace VSTools.Commands
         {
             try
             {
-                if (((DTE2)_Application).ActiveDocument == null)
+                if (_Application.ActiveDocument == null)
                 {
                     MessageBox.Show("This unit test creator generates a unit test for the active CSharp document.  An active document was not found.  Please open a CSharp document and try again.");
                     return;
                 }
 
-                if (((DTE2)_Application).ActiveDocument.Language != "CSharp")
+                if (_Application.ActiveDocument.Language != "CSharp")
                 {
                     MessageBox.Show("This unit test creator generates a unit test for the active CSharp document.  The current document is not CSharp.");
                     return;
                 }
 
                 var genUnit = new UnitTestGenerator(_Application,  UnitTestTypeEnum.MSTest);
-                genUnit.Generate(((DTE2)_Application).ActiveDocument);
+                genUnit.Generate(_Application.ActiveDocument);
             }
             catch(Exception ex)
             {

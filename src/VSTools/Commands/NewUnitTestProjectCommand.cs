@@ -41,7 +41,7 @@ namespace VSTools.Commands
 
         public override bool Enabled
         {
-            get { return ((DTE2)_Application).Solution != null && ((DTE2)_Application).ActiveDocument != null; }
+            get { return _Application.Solution != null && _Application.ActiveDocument != null; }
         }
 
         /// <summary>
@@ -52,7 +52,7 @@ namespace VSTools.Commands
         {
             try
             {
-                if (((DTE2)_Application).ActiveDocument == null)
+                if (_Application.ActiveDocument == null)
                 {
                     MessageBox.Show("This unit test creator generates a unit test for the active CSharp document.  An active document was not found.  Please open a CSharp document and try again.");
                     return;
@@ -60,8 +60,8 @@ namespace VSTools.Commands
 
                 // Test project name is the containing project's name plus ".Tests", e.g. "Core"
                 // gives "Core.Tests".
-                var projectName = ((DTE2)_Application).ActiveDocument.ProjectItem.ContainingProject.Name + ".Tests";
-                var solution = (Solution2)((DTE2)_Application).Solution;
+                var projectName = _Application.ActiveDocument.ProjectItem.ContainingProject.Name + ".Tests";
+                var solution = (Solution2)_Application.Solution;
                 // An existing project with that exact name stops the command, so it never creates
                 // a duplicate.
                 if (FindProject(projectName, solution.Projects) != null)
@@ -70,7 +70,7 @@ namespace VSTools.Commands
                     return;
                 }
 
-                var solutionPath = ((Solution)((DTE2)_Application).Solution).FileName;
+                var solutionPath = _Application.Solution.FileName;
                 // Keeps the trailing backslash, so "C:\s\A.sln" gives "C:\s\" and the destination
                 // becomes "C:\s\Core.Tests".
                 int last = solutionPath.LastIndexOf('\\');
@@ -80,7 +80,7 @@ namespace VSTools.Commands
                     MessageBox.Show("The solution has not been saved.  Please save the solution and try again.");
                     return;
                 }
-                var path = ((Solution)((DTE2)_Application).Solution).FileName.Substring(0, last +1);
+                var path = _Application.Solution.FileName.Substring(0, last +1);
 
                 last = Assembly.GetExecutingAssembly().Location.LastIndexOf('\\');
                 // The template path runs through the zip file name to the .vstemplate inside it.
