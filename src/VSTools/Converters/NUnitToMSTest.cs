@@ -113,18 +113,18 @@ namespace VSTools.Converters
           {
             if (attribute.Arguments.Count > 0)
             {
-              CodeAttributeArgument secondToLast = attribute.Arguments.Item(attribute.Arguments.Count) as CodeAttributeArgument;
-              if (secondToLast != null)
+              CodeAttributeArgument lastArgument = attribute.Arguments.Item(attribute.Arguments.Count) as CodeAttributeArgument;
+              if (lastArgument != null)
               {
-                EditPoint editPointArgumentEnd = secondToLast.GetEndPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
+                EditPoint editPointArgumentEnd = lastArgument.GetEndPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
                 // The closing marker goes in first; adding the opening one first would move the
                 // end point that was read.
                 editPointArgumentEnd.Insert("*/");
 
-                CodeAttributeArgument lastParameter = attribute.Arguments.Item(1) as CodeAttributeArgument;
-                if (lastParameter != null)
+                CodeAttributeArgument firstArgument = attribute.Arguments.Item(1) as CodeAttributeArgument;
+                if (firstArgument != null)
                 {
-                  EditPoint editPointArgumentStart = lastParameter.GetStartPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
+                  EditPoint editPointArgumentStart = firstArgument.GetStartPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
                   editPointArgumentStart.Insert("/*");
                 }
               }
@@ -136,18 +136,18 @@ namespace VSTools.Converters
             // separate Description attribute on the method.
             if (attribute.Arguments.Count == 1)
             {
-              CodeAttributeArgument lastParameter = attribute.Arguments.Item(attribute.Arguments.Count) as CodeAttributeArgument;
-              if (lastParameter != null)
+              CodeAttributeArgument lastArgument = attribute.Arguments.Item(attribute.Arguments.Count) as CodeAttributeArgument;
+              if (lastArgument != null)
               {
-                string description = lastParameter.Value;
+                string description = lastArgument.Value;
 
-                EditPoint editPointArgumentEnd = lastParameter.GetEndPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
+                EditPoint editPointArgumentEnd = lastArgument.GetEndPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
                 editPointArgumentEnd.Insert("*/");
 
-                CodeAttributeArgument secondToLast = attribute.Arguments.Item(1) as CodeAttributeArgument;
-                if (secondToLast != null)
+                CodeAttributeArgument firstArgument = attribute.Arguments.Item(1) as CodeAttributeArgument;
+                if (firstArgument != null)
                 {
-                  EditPoint editPointArgumentStart = secondToLast.GetStartPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
+                  EditPoint editPointArgumentStart = firstArgument.GetStartPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
                   editPointArgumentStart.Insert("/*");
 
                   CodeFunction2 codeFunction = attribute.Parent as CodeFunction2;
@@ -383,9 +383,9 @@ namespace VSTools.Converters
               }
 
               bool containsCallRequiringNUnit = false;
-              foreach (var item2 in codeNamespaces)
+              foreach (var codeNamespace in codeNamespaces)
               {
-                if (ContainsAny(item2, _CallsThatRequireNUnit))
+                if (ContainsAny(codeNamespace, _CallsThatRequireNUnit))
                 {
                   containsCallRequiringNUnit = true;
                   anyItemsContainsCallsRequiringNUnit = true;
@@ -510,17 +510,17 @@ namespace VSTools.Converters
     /// Searches the document from the namespace's start point for any of the given texts, matching
     /// case.
     /// </summary>
-    private bool ContainsAny(CodeNamespace item, IEnumerable<string> assertsThatRequireNUnit)
+    private bool ContainsAny(CodeNamespace codeNamespace, IEnumerable<string> assertsThatRequireNUnit)
     {
       _TimeSpanLogger.Start();
       try
       {
-        EditPoint editPoint = item.GetStartPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
-        foreach (string item2 in assertsThatRequireNUnit)
+        EditPoint editPoint = codeNamespace.GetStartPoint(vsCMPart.vsCMPartWholeWithAttributes).CreateEditPoint();
+        foreach (string assert in assertsThatRequireNUnit)
         {
-          EditPoint strEnd2 = null;
-          TextRanges pTR = null;
-          if (editPoint.FindPattern(item2, (int)(vsFindOptions.vsFindOptionsMatchCase | vsFindOptions.vsFindOptionsFromStart), ref strEnd2, ref pTR) == true)
+          EditPoint endPoint = null;
+          TextRanges tags = null;
+          if (editPoint.FindPattern(assert, (int)(vsFindOptions.vsFindOptionsMatchCase | vsFindOptions.vsFindOptionsFromStart), ref endPoint, ref tags) == true)
           {
             return true;
           }
