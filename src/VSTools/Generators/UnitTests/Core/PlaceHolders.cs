@@ -1,8 +1,7 @@
 namespace VSTools.Generators.UnitTests.Core
 {
     /// <summary>
-    /// Markers written into output and later replaced. The emitted text must match these values
-    /// exactly.
+    /// Markers that Header and Setup write into the output and Footer replaces.
     /// </summary>
     public static class PlaceHolders
     {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using EnvDTE;
 using VSTools.Generators.Generator.Base;
 using VSTools.Generators.Generator.Interfaces;
+using VSTools.Generators.UnitTests.Core;
 
 namespace VSTools.Generators.UnitTests.Generators
 {
@@ -50,7 +51,7 @@ namespace VSTools.Generators.UnitTests.Generators
         }
       }
 
-      Replace( "//<SETUP_PLACE_HOLDER", setupVariables );
+      Replace( PlaceHolders.SETUP_PLACE_HOLDER, setupVariables );
     }
 
     private void GenerateClassVariablesList( CodeClass codeClass )
@@ -74,7 +75,7 @@ namespace VSTools.Generators.UnitTests.Generators
         }
       }
       
-      Replace( "//<PRIVATE_VARIABLES_PLACE_HOLDER>", privatesList );
+      Replace( PlaceHolders.PRIVATE_VARIABLES_PLACE_HOLDER, privatesList );
     }
 
     private void GenerateUsesList( CodeClass codeClass )
@@ -108,7 +109,7 @@ namespace VSTools.Generators.UnitTests.Generators
         usesList += "using " + Namespace + ";" + Environment.NewLine;
       }
 
-      Replace( "//<USES_PLACE_HOLDER>", usesList );
+      Replace( PlaceHolders.USES_PLACE_HOLDER, usesList );
     }
   }
 }

@@ -1,6 +1,7 @@
 using VSTools.Generators.Generator.Base;
 using VSTools.Generators.Generator.Interfaces;
 using EnvDTE;
+using VSTools.Generators.UnitTests.Core;
 
 namespace VSTools.Generators.UnitTests.Generators
 {
@@ -32,7 +33,7 @@ namespace VSTools.Generators.UnitTests.Generators
             AddLine("using {0};", MS_UNIT_TEST_FRAMEWORK_NAMESPACE);
             // Placeholder markers are left in the text so later steps can replace them with using
             // lines and private fields once all members are known.
-            AddLine("//<USES_PLACE_HOLDER>");
+            AddLine(PlaceHolders.USES_PLACE_HOLDER);
             AddLine();
             AddLine("namespace " + xNamespace);
             AddLine("{");
@@ -41,7 +42,7 @@ namespace VSTools.Generators.UnitTests.Generators
             AddLine("    {");
             Region("Private Variables");
             AddLine();
-            AddLine("//<PRIVATE_VARIABLES_PLACE_HOLDER>");
+            AddLine(PlaceHolders.PRIVATE_VARIABLES_PLACE_HOLDER);
 
             EndRegion();
         }

@@ -28,9 +28,8 @@ namespace VSTools.Generators.UnitTests.Generators
             AddLine("        " + (_UnitTestType == UnitTestTypeEnum.MSTest ? "[TestInitialize]" : "[SetUp]"));
             AddLine("        public void Setup()");
             AddLine("        {");
-            // Marker that is later swapped through IWriter.Replace. It must match
-            // PlaceHolders.SETUP_PLACE_HOLDER exactly.
-            AddLine("//<SETUP_PLACE_HOLDER");
+            // Marker that is later swapped through IWriter.Replace.
+            AddLine(PlaceHolders.SETUP_PLACE_HOLDER);
             AddLine();
             AddLine("        }");
         }
