@@ -189,8 +189,8 @@ namespace VSTools.Generators.UnitTests.UnitTest
                 return false;
             }
 
-            // This GUID is the code view kind, so the new test opens in the code editor.
-            Window window = projectItem.Open("{7651A701-06E5-11D1-8EBD-00A0C90F26EA}");
+            // The new test opens in the code editor.
+            Window window = projectItem.Open(EnvDTE.Constants.vsViewKindCode);
             if (window != null)
                 window.Activate();
             return true;
@@ -274,8 +274,8 @@ namespace VSTools.Generators.UnitTests.UnitTest
             
             try
             {
-                var current2 = (VSProject2)project.Object;
-                foreach (Reference reference in current2.References)
+                var vsProject = (VSProject2)project.Object;
+                foreach (Reference reference in vsProject.References)
                 {
                     // A reference is matched by its name against the type's namespace, so an
                     // assembly whose name differs from the namespace is not found.
