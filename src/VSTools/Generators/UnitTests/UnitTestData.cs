@@ -53,8 +53,6 @@ namespace VSTools.Generators.UnitTests
 
     public static bool IsMock( CodeElement Element )
     {
-      CodeVariable var = Element as CodeVariable;
-      
       return false;
     }
 

@@ -154,8 +154,8 @@ namespace VSTools.Generators.Generator.Base
       if (IsPrimitive( element ))
         return;
 
-      _Privates.Add( (CodeElement)element );
-      _Uses.Add( (CodeElement)element );
+      _Privates.Add( element );
+      _Uses.Add( element );
     }
 
     protected virtual void AddUses( IList<CodeProperty> Properties )
@@ -218,28 +218,28 @@ namespace VSTools.Generators.Generator.Base
     /// </summary>
     protected static string GetTypeName( string typeRef )
     {
-      string _TypeName = typeRef;
-      int gen = _TypeName.IndexOf( '<' );
+      string typeName = typeRef;
+      int gen = typeName.IndexOf( '<' );
       if (gen > -1)
       {
-        int tgen = _TypeName.IndexOf( '>' );
+        int tgen = typeName.IndexOf( '>' );
         string genTypeName = "";
         // Only the first '<' and first '>' are used, so for nested generics the inner text is cut
         // at the first closing bracket.
         if (tgen > -1)
-          genTypeName = "Of" + string.Join( "", Array.ConvertAll( _TypeName.Substring( gen + 1, tgen - gen - 1 ).Split( ',' ), arg => GetTypeName( arg.Trim() ) ) );
+          genTypeName = "Of" + string.Join( "", Array.ConvertAll( typeName.Substring( gen + 1, tgen - gen - 1 ).Split( ',' ), arg => GetTypeName( arg.Trim() ) ) );
 
-        _TypeName = _TypeName.Substring( 0, gen ) + genTypeName;
+        typeName = typeName.Substring( 0, gen ) + genTypeName;
       }
 
-      gen = _TypeName.LastIndexOf( '.' );
+      gen = typeName.LastIndexOf( '.' );
       // A dot at index 0 is left in place, since the check is gen > 0.
       if (gen > 0)
-        _TypeName = _TypeName.Remove( 0, gen + 1 );
+        typeName = typeName.Remove( 0, gen + 1 );
 
-      _TypeName = _TypeName.Replace( "?", "" );
+      typeName = typeName.Replace( "?", "" );
 
-      return _TypeName;
+      return typeName;
     }
 
     /// <summary>
@@ -256,9 +256,7 @@ namespace VSTools.Generators.Generator.Base
 
     protected string GetTypeMockInstance( CodeElement element )
     {
-      string instanceStr = GetTypeDeclare( element );
-
-      return instanceStr;
+      return GetTypeDeclare( element );
     }
 
     protected string GetTypeDeclare( CodeClass codeClass )
@@ -301,25 +299,25 @@ namespace VSTools.Generators.Generator.Base
     /// </summary>
     protected static string GetTypeDeclare( string typeRef )
     {
-      string _TypeName = typeRef;
-      int gen = _TypeName.IndexOf( '<' );
+      string typeName = typeRef;
+      int gen = typeName.IndexOf( '<' );
       if (gen > -1)
       {
-        int tgen = _TypeName.IndexOf( '>' );
+        int tgen = typeName.IndexOf( '>' );
         string genTypeName = "";
         // Each generic argument is shortened on its own, e.g. "Dictionary<string, Foo.Bar>"
         // gives "Dictionary<string, Bar>".
         if (tgen > -1)
-          genTypeName = "<" + string.Join( ", ", Array.ConvertAll( _TypeName.Substring( gen + 1, tgen - gen - 1 ).Split( ',' ), arg => GetTypeName( arg.Trim() ) ) ) + ">";
+          genTypeName = "<" + string.Join( ", ", Array.ConvertAll( typeName.Substring( gen + 1, tgen - gen - 1 ).Split( ',' ), arg => GetTypeName( arg.Trim() ) ) ) + ">";
 
-        _TypeName = _TypeName.Substring( 0, gen ) + genTypeName;
+        typeName = typeName.Substring( 0, gen ) + genTypeName;
       }
 
-      gen = _TypeName.LastIndexOf( '.' );
+      gen = typeName.LastIndexOf( '.' );
       if (gen > 0)
-        _TypeName = _TypeName.Remove( 0, gen + 1 );
+        typeName = typeName.Remove( 0, gen + 1 );
 
-      return _TypeName;
+      return typeName;
     }
 
     /// <summary>
@@ -685,7 +683,7 @@ namespace VSTools.Generators.Generator.Base
       try
       {
         VSProject2 proj = (VSProject2)project.Object;
-        proj.References.AddProject( (Project)import );
+        proj.References.AddProject( import );
         Log( @"Added project reference (""" + import.Name + "\") to project (\"" + project.Name + "\")" );
       }
       catch (Exception e)

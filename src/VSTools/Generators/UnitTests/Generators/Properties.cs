@@ -59,7 +59,7 @@ namespace VSTools.Generators.UnitTests.Generators
                     AddLine();
                     string initializer = GetTypeDeclare(properties[i].Type);
                     if (IsPrimitive(properties[i].Type))
-                        AddLine("            " + initializer + " " + Format(properties[i].Name) + " = " + GetDefaultValueOfPrimitive((CodeTypeRef) properties[i].Type) + ";");
+                        AddLine("            " + initializer + " " + Format(properties[i].Name) + " = " + GetDefaultValueOfPrimitive(properties[i].Type) + ";");
                     else if (IsMock(properties[i].Type))
                         AddLine("            " + initializer + " " + Format(properties[i].Name) + " = " + Mockerys[0] + ".CreateMock<" + initializer + ">();");
                     else if (IsInterface(properties[i].Type) && initializer.StartsWith("I"))
