@@ -12,7 +12,7 @@ namespace EnvDTE80
 	public partial interface DTE2 : _DTE
 	{
         
-		#region Property: Solution2
+		#region Property: Solution
 		[DispId(209)]
 		new EnvDTE.Solution Solution {get; }
 		#endregion
