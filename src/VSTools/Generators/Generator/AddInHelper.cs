@@ -21,9 +21,9 @@ namespace VSTools.Generators.Generator
                 // any namespace or nested in other classes are skipped.
                 if (element.Kind == EnvDTE.vsCMElement.vsCMElementNamespace)
                 {
-                    foreach (CodeElement element2 in element.Children)
-                        if (element2.Kind == EnvDTE.vsCMElement.vsCMElementClass)
-                            classes.Add((CodeClass)element2);
+                    foreach (CodeElement child in element.Children)
+                        if (child.Kind == EnvDTE.vsCMElement.vsCMElementClass)
+                            classes.Add((CodeClass)child);
                 }
 
             }
