@@ -21,7 +21,6 @@ namespace VSTools.Commands
         {
         }
 
-        private const string MS_UNIT_TEST_FRAMEWORK_NAMESPACE = "Microsoft.VisualStudio.TestTools.UnitTesting";
         private const string MS_UNIT_TEST_FRAMEWORK_LIBRARY = "Microsoft.VisualStudio.QualityTools.UnitTestFramework.dll";
 
         public override string Name
